@@ -93,7 +93,7 @@ namespace NetThreadCallControlsFunction
             {
                 Action action = new Action(() =>
                 {
-                    if (flowID >= TV.Nodes.Count) TN = null;
+                    if (flowID < 0 || flowID >= TV.Nodes.Count) TN = null;
                     else TN = TV.Nodes[flowID];
                 });
                 TV.Invoke(action);

@@ -106,7 +106,6 @@ namespace NetCommunication.SerialPorts
                 }
                 else
                 {
-                    serialPort.DataReceived -= new SerialDataReceivedEventHandler(DataReceive);
                     return "Fail";
                 }
             }

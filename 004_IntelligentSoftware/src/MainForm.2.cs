@@ -7,10 +7,10 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using NetIniFileOperation;
 using NetLogOperation;
-using NetStandardFunction;
-using NetControlsFunction;
+using NetStandardOperation;
+using NetThreadCallControlsFunction;
 using NetFormAutoSizeOperation;
-using NetCommunicationFuction;
+using NetCommunication.SerialPorts;
 
 namespace IntelligentSoftware
 {
@@ -143,6 +143,7 @@ namespace IntelligentSoftware
                 if (allParams.serialPortObjects[i].IsOpen()) 
                 {
                     string strClose = allParams.serialPortObjects[i].Close();
+                    allParams.bCutterOpened[i] = false;
                     LogOperation.WriteAllLog(allParams.serialPortParams[i].ComName + "关闭成功!",
                         Color.LawnGreen, true, true, i <= 4 ? 0 : 1);
                 }
@@ -202,6 +203,7 @@ namespace IntelligentSoftware
             if (allParams.serialPortObjects[CommIndex].IsOpen()) 
             {
                 string strClose = allParams.serialPortObjects[CommIndex].Close();
+                allParams.bCutterOpened[CommIndex] = false;
                 LogOperation.WriteAllLog(allParams.serialPortParams[CommIndex].ComName + "关闭成功!",
                     Color.LawnGreen, true, true, CommIndex <= 4 ? 0 : 1);
             }

@@ -579,6 +579,7 @@ namespace IntelligentSoftware
             if (tsCbbSelectedChannel.SelectedItem == null)
             {
                 MessageBox.Show("请先选择一个通道!\nPlease select one channel first!", "Warning");
+                return;
             }
             OpenOneComm(tsCbbSelectedChannel.SelectedIndex);
         }
@@ -593,6 +594,7 @@ namespace IntelligentSoftware
             if (tsCbbSelectedChannel.SelectedItem == null)
             {
                 MessageBox.Show("请先选择一个通道!\nPlease select one channel first!", "Warning");
+                return;
             }
             CloseOneComm(tsCbbSelectedChannel.SelectedIndex);
         }

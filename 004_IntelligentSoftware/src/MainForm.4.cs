@@ -1,11 +1,11 @@
 using System.IO.Ports;
 using System.Windows.Forms;
-using IniFileFunction;
-using StandardFunction;
-using FormAutoSizeFunction;
-using CallControlsFunction;
-using Communication;
-using LogFunction;
+using NetIniFileOperation;
+using NetStandardOperation;
+using NetFormAutoSizeOperation;
+using NetThreadCallControlsFunction;
+using NetCommunication.SerialPorts;
+using NetLogOperation;
 
 namespace IntelligentSoftware
 {

@@ -11,7 +11,7 @@ using System.Runtime.InteropServices.ComTypes;
 using NetIniFileOperation;
 using NetStandardOperation;
 using NetLogOperation;
-using NetCommunicationOperation;
+using NetCommunication.SerialPorts;
 using NetThreadCallControlsFunction;
 using NetFormAutoSizeOperation;
 using System.Threading.Tasks;

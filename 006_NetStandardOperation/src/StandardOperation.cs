@@ -9,6 +9,9 @@ namespace NetStandardOperation
 {
     public class StandardOperation
     {
+        //DES密钥(8字节,加密与解密共用)
+        private static readonly byte[] key = { 0x4E, 0x57, 0x31, 0x6B, 0x25, 0x7A, 0x3C, 0x68 };
+
         /// <summary>
         /// 获取当前程序占用的内存大小,软件发布后通过该功能追踪软件的使用状况,若占用内存过大则认为软件中存在内存泄漏
         /// </summary>
@@ -73,7 +76,6 @@ namespace NetStandardOperation
         public string EncryptString(string strContent)
         {
             byte[] content = System.Text.Encoding.Default.GetBytes(strContent);
-            byte[] key = { 0x00, 0x00, 0x00, 0x00 };
             MemoryStream ms = new MemoryStream();
             DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();
             ICryptoTransform encrypt = descsp.CreateEncryptor(key, key);
@@ -81,7 +83,7 @@ namespace NetStandardOperation
             cs.Write(content, 0, content.Length);
             cs.FlushFinalBlock();
             byte[] Result = ms.ToArray();
-            string outStr = System.Text.Encoding.Default.GetString(Result);
+            string outStr = Convert.ToBase64String(Result);
             return outStr;
         }
 
@@ -92,9 +94,8 @@ namespace NetStandardOperation
         /// <returns></returns>
         public string DecryptString(string strContent)
         {
-            byte[] content = System.Text.Encoding.Default.GetBytes(strContent);
-            byte[] key = { 0x00, 0x00, 0x00, 0x00 };
-            MemoryStream ms = new MemoryStream();
+            byte[] content = Convert.FromBase64String(strContent);
+            MemoryStream ms = new MemoryStream(content);
             DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();
             ICryptoTransform encrypt = descsp.CreateDecryptor(key, key);
             CryptoStream cs = new CryptoStream(ms, encrypt, CryptoStreamMode.Read);
@@ -105,7 +106,7 @@ namespace NetStandardOperation
             {
                 ms1.Write(bytes, 0, readlen);
             }
-            string outStr = System.Text.Encoding.Unicode.GetString(ms1.ToArray());
+            string outStr = System.Text.Encoding.Default.GetString(ms1.ToArray());
 
             return outStr;
         }
@@ -301,7 +302,7 @@ namespace NetStandardOperation
             int strLen = receivedData.Length;
             if (btLength != 0) strLen = btLength;
             System.Text.StringBuilder response = new System.Text.StringBuilder(strLen * 3);
-            foreach (Byte b in receivedData)
+            foreach (Byte b in receivedData.Take(strLen))
             {
                 response.Append(Convert.ToString(b, 16).PadLeft(2, '0') + " ");
             }
