@@ -441,7 +441,6 @@ namespace IntelligentSoftware
             this.TC_MainControl.Dock = DockStyle.Fill;
             this.TC_MainControl.Location = new Point(0, 0);
             this.TC_MainControl.Name = "TC_MainControl";
-            this.TC_MainControl.SelectedIndex = 0;
             this.TC_MainControl.Size = new Size(1280, 795);
             this.tabPage1.Controls.Add(this.GB_Cutter1);
             this.tabPage1.Controls.Add(this.GB_Cutter2);
@@ -2034,7 +2033,6 @@ namespace IntelligentSoftware
             this.lbSettingPrompt.Name = "lbSettingPrompt";
             this.lbSettingPrompt.Size = new Size(100, 20);
             this.lbSettingPrompt.Text = "重启后生效";
-            this.lbSettingPrompt.ForeColor = Color.Red;
             this.lbSettingPrompt.Visible = false;
             this.label167.Location = new Point(15, 253);
             this.label167.Name = "label167";

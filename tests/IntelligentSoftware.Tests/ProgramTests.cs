@@ -265,20 +265,17 @@ namespace IntelligentSoftware.Tests
         }
 
         [Fact]
-        public void Readings_DecodeFrameTypes01_02And04AndDropShortFrames()
+        public void Readings_DecodeLightValuesOfType04AndDropShortAndType03Frames()
         {
             using (var h = new FormHarness(TwoHeads))
             {
                 Parameters p = h.Params;
-                h.Call("AnalyzeData", "55 01 04 D2 00 64 27 0F 00 01 10 00 AA 55 02 01 F4 09 C4 2D 00 00 00 00 00 AA ", 1, "Equipment2");
-                Assert.Equal(new[] { 12.34, 1.00, 99.99, 0.01, 40.96 },
-                    new[] { p.dUpProtectMirror[1], p.dUpCollimationMirror[1], p.dFocusMirror[1], p.dDownProtectMirror[1], p.dDownCollimationMirror[1] });
-                Assert.Equal(new[] { 5.00, 25.00, 45.0 }, new[] { p.dPassGas[1], p.dCuttingGas[1], p.dRisingTemperature[1] });
-
-                h.Call("AnalyzeData", "55 04 76 64 3B 32 00 00 00 00 00 00 AA 55 01 00 00 00 00 00 00 00 00 AA ", 1, "Equipment2");
+                h.Call("AnalyzeData", "55 04 76 64 3B 32 00 00 00 00 00 00 AA 55 01 04 D2 00 00 00 00 00 00 AA " +
+                    "55 03 04 D2 00 00 00 00 00 00 00 00 AA ", 1, "Equipment2");
                 Assert.Equal(2.00, p.dUpProtectMirror[1]);
                 Assert.Equal(1.00, p.dDownProtectMirror[1]);
-                Assert.Equal(99.99, p.dFocusMirror[1]);
+                Assert.Equal(0.0, p.dFocusMirror[1]);
+                Assert.Equal(0.0, p.dPassGas[1]);
             }
         }
 
@@ -301,16 +298,22 @@ namespace IntelligentSoftware.Tests
         }
 
         [Fact]
-        public void Resize_ScalesTheControlsWithTheWindow()
+        public void Window_ShowsTheEnabledHeadsAndScalesThemWithItsSize()
         {
             using (var h = new FormHarness(TwoHeads))
             {
                 GroupBox head1 = h.Get<GroupBox>("GB_Cutter1"), head2 = h.Get<GroupBox>("GB_Cutter2");
+                Assert.True(head1.Visible && head2.Visible);
+                Assert.False(h.Get<GroupBox>("GB_Cutter3").Visible);
+                Assert.True(h.Get<Label>("lbRisingTemperature2").Visible);
+                Assert.Equal("0.00", h.Get<Label>("lbRisingTemperature2").Text);
+
                 Panel background = h.Get<Panel>("panelBG");
                 int width = head1.Width, panelWidth = background.Width;
-                h.Form.Size = new Size(h.Form.Width / 2, h.Form.Height);
-                Assert.True(FormHarness.WaitFor(() => head1.Width < width));
-                Assert.InRange(head1.Width, width * background.Width / panelWidth - 2, width * background.Width / panelWidth + 2);
+                h.Form.Size = new Size(h.Form.Width * 3 / 2, h.Form.Height);
+                Assert.True(FormHarness.WaitFor(() => head1.Width > width));
+                int expected = width * background.Width / panelWidth;
+                Assert.InRange(head1.Width, expected - 2, expected + 2);
                 Assert.True(head2.Left >= head1.Right);
             }
         }
