@@ -248,9 +248,8 @@ namespace IntelligentSoftware
 
             string strHexString = standard.ByteToHexString(btRecv);
 
-            // Decoding and the status-light reset run as independent tasks with no ordering
-            // between them. The second task can clear bIsReceived before or after the first one
-            // sets it.
+            // Decoding and hiding the no-data label run as independent tasks. bIsReceived is
+            // cleared only by RefreshExLabel, which counts it once.
             Task taskRecv = Task.Run(() =>
             {
                 allParams.bIsReceived[index] = true;
@@ -260,7 +259,6 @@ namespace IntelligentSoftware
             Task tkSetLight = Task.Run(() =>
             {
                 SetSpecificExLael(index, false);
-                allParams.bIsReceived[index] = false;
             });
         }
 
@@ -792,6 +790,9 @@ namespace IntelligentSoftware
             SetGroupBoxName();
             SetCheckBoxName();
             SetShowedParamControls();
+            // The no-data labels start shown so that their windows are made on this thread, the
+            // one that draws them; the refresh thread then marshals to it.
+            HideAllExceptionlabel();
 
             //==窗体随着窗口大小的变化而进行缩放==//
             autoSize = new FormAutoSizeOperation(this);

@@ -543,7 +543,6 @@ namespace IntelligentSoftware
             this.lbException1.Size = new Size(60, 20);
             this.lbException1.Text = "无数据";
             this.lbException1.ForeColor = Color.Red;
-            this.lbException1.Visible = false;
             this.label1.Location = new Point(10, 56);
             this.label1.Name = "label1";
             this.label1.Size = new Size(80, 20);
@@ -686,7 +685,6 @@ namespace IntelligentSoftware
             this.lbException2.Size = new Size(60, 20);
             this.lbException2.Text = "无数据";
             this.lbException2.ForeColor = Color.Red;
-            this.lbException2.Visible = false;
             this.label32.Location = new Point(10, 56);
             this.label32.Name = "label32";
             this.label32.Size = new Size(80, 20);
@@ -829,7 +827,6 @@ namespace IntelligentSoftware
             this.lbException3.Size = new Size(60, 20);
             this.lbException3.Text = "无数据";
             this.lbException3.ForeColor = Color.Red;
-            this.lbException3.Visible = false;
             this.label48.Location = new Point(10, 56);
             this.label48.Name = "label48";
             this.label48.Size = new Size(80, 20);
@@ -972,7 +969,6 @@ namespace IntelligentSoftware
             this.lbException4.Size = new Size(60, 20);
             this.lbException4.Text = "无数据";
             this.lbException4.ForeColor = Color.Red;
-            this.lbException4.Visible = false;
             this.label64.Location = new Point(10, 56);
             this.label64.Name = "label64";
             this.label64.Size = new Size(80, 20);
@@ -1115,7 +1111,6 @@ namespace IntelligentSoftware
             this.lbException5.Size = new Size(60, 20);
             this.lbException5.Text = "无数据";
             this.lbException5.ForeColor = Color.Red;
-            this.lbException5.Visible = false;
             this.label80.Location = new Point(10, 56);
             this.label80.Name = "label80";
             this.label80.Size = new Size(80, 20);
@@ -1258,7 +1253,6 @@ namespace IntelligentSoftware
             this.lbException6.Size = new Size(60, 20);
             this.lbException6.Text = "无数据";
             this.lbException6.ForeColor = Color.Red;
-            this.lbException6.Visible = false;
             this.label96.Location = new Point(10, 56);
             this.label96.Name = "label96";
             this.label96.Size = new Size(80, 20);
@@ -1401,7 +1395,6 @@ namespace IntelligentSoftware
             this.lbException7.Size = new Size(60, 20);
             this.lbException7.Text = "无数据";
             this.lbException7.ForeColor = Color.Red;
-            this.lbException7.Visible = false;
             this.label112.Location = new Point(10, 56);
             this.label112.Name = "label112";
             this.label112.Size = new Size(80, 20);
@@ -1544,7 +1537,6 @@ namespace IntelligentSoftware
             this.lbException8.Size = new Size(60, 20);
             this.lbException8.Text = "无数据";
             this.lbException8.ForeColor = Color.Red;
-            this.lbException8.Visible = false;
             this.label128.Location = new Point(10, 56);
             this.label128.Name = "label128";
             this.label128.Size = new Size(80, 20);
@@ -1687,7 +1679,6 @@ namespace IntelligentSoftware
             this.lbException9.Size = new Size(60, 20);
             this.lbException9.Text = "无数据";
             this.lbException9.ForeColor = Color.Red;
-            this.lbException9.Visible = false;
             this.label144.Location = new Point(10, 56);
             this.label144.Name = "label144";
             this.label144.Size = new Size(80, 20);
@@ -1830,7 +1821,6 @@ namespace IntelligentSoftware
             this.lbException10.Size = new Size(60, 20);
             this.lbException10.Text = "无数据";
             this.lbException10.ForeColor = Color.Red;
-            this.lbException10.Visible = false;
             this.label160.Location = new Point(10, 56);
             this.label160.Name = "label160";
             this.label160.Size = new Size(80, 20);

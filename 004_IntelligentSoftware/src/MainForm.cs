@@ -663,8 +663,8 @@ namespace IntelligentSoftware
         /// </summary>
         private void RefreshExLabel(int Index)
         {
-            // This method only reads bIsReceived and never resets it. If the flag stays true, the
-            // counter stays at zero.
+            // A set bIsReceived restarts the count and is cleared, so the count runs from the last
+            // data.
             if (!allParams.bIsReceived[Index])
             {
                 allParams.nNoDataCount[Index]++;
@@ -681,7 +681,10 @@ namespace IntelligentSoftware
                 }
             }
             else if (allParams.bIsReceived[Index])
+            {
                 allParams.nNoDataCount[Index] = 0;
+                allParams.bIsReceived[Index] = false;
+            }
         }
         /// <summary>
         /// Runs on its own thread until bIsRefresh is cleared. Each pass checks all ten channels

@@ -280,20 +280,19 @@ namespace IntelligentSoftware.Tests
         }
 
         [Fact]
-        public void NoDataWarning_ShowsAfterTenSecondsAndDataHidesIt()
+        public void NoDataWarning_CountsTenChecksAfterTheLastData()
         {
             using (var h = new FormHarness(TwoHeads))
             {
                 Label warning = h.Get<Label>("lbException1");
-                for (int second = 0; second < 9; second++)
+                h.Call("SetSpecificExLael", 0, true);
+                h.Call("DecRecvbtEvent", "Equipment1", new byte[] { 0x55, 0x01, 0x04, 0xD2, 0, 0, 0, 0, 0, 0, 0, 0, 0xAA });
+                Assert.True(FormHarness.WaitFor(() => !warning.Visible && h.Params.dUpProtectMirror[0] == 12.34));
+                for (int check = 0; check < 10; check++)
                     h.Call("RefreshExLabel", 0);
                 Assert.False(warning.Visible);
                 h.Call("RefreshExLabel", 0);
                 Assert.True(warning.Visible);
-                Assert.False(h.Get<Label>("lbException2").Visible);
-
-                h.Call("DecRecvbtEvent", "Equipment1", new byte[] { 0x55, 0x03, 0xAA });
-                Assert.True(FormHarness.WaitFor(() => !warning.Visible));
             }
         }
 

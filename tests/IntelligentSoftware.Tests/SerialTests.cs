@@ -153,6 +153,23 @@ namespace IntelligentSoftware.Tests
         }
 
         [Fact]
+        public void NoDataWarning_ShowsAfterTenQuietSecondsAndDataHidesIt()
+        {
+            using (var heads = new Heads(31, 32))
+            using (var h = new FormHarness(ProgramTests.TwoHeads))
+            {
+                h.Handle("tsMenuItemOpenAllChannels_Click");
+                Label warning = h.Get<Label>("lbException1");
+                Assert.False(FormHarness.WaitFor(() => warning.Visible, 8000));
+                Assert.True(FormHarness.WaitFor(() => warning.Visible, 5000));
+
+                heads.Send(31, "55 01 04 D2 00 00 00 00 00 00 00 00 AA");
+                Receive(h.Params.serialPortObjects[0]);
+                Assert.True(FormHarness.WaitFor(() => !warning.Visible));
+            }
+        }
+
+        [Fact]
         public void SerialPortObject_OpensSendsReceivesAndCloses()
         {
             var status = new List<string>();
