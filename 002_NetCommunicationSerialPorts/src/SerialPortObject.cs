@@ -40,7 +40,8 @@ namespace NetCommunication.SerialPorts
             switch (Param.StopBits)
             {
                 case eStopBits.None:
-                    serialPort.StopBits = StopBits.None;
+                    // SerialPort refuses StopBits.None, so None keeps its default of one stop bit.
+                    serialPort.StopBits = StopBits.One;
                     break;
                 case eStopBits.One:
                     serialPort.StopBits = StopBits.One;
@@ -159,7 +160,7 @@ namespace NetCommunication.SerialPorts
                 Byte[] senddata = Encoding.Default.GetBytes(strContent);
                 serialPort.Write(senddata, 0, senddata.Length); 
 
-                return "Successsful";
+                return "Successful";
             }
             catch (Exception ex)
             {
@@ -186,7 +187,7 @@ namespace NetCommunication.SerialPorts
                   
                 serialPort.Write(btContent, 0, Length);
 
-                return "Successsful";
+                return "Successful";
             }
             catch (Exception ex)
             {

@@ -95,7 +95,9 @@ namespace NetFormAutoSizeOperation
                     c.Width = Convert.ToInt32(width);
                     c.Height = Convert.ToInt32(height);
 
-                    c.Font = new System.Drawing.Font(c.Font.Name,
+                    // A container shrunk to nothing gives no font size above zero; the font is kept.
+                    if (Math.Min(scaleX, scaleY) > 0)
+                        c.Font = new System.Drawing.Font(c.Font.Name,
                     float.Parse((ctrlInfo[4] * Math.Min(scaleX, scaleY)).ToString()));
                 }
             }
@@ -131,7 +133,8 @@ namespace NetFormAutoSizeOperation
                     c.Top = Convert.ToInt32((ctrlInfo[1] * scaleY) - height / 2);
                     c.Width = Convert.ToInt32(width);
                     c.Height = Convert.ToInt32(height);
-                    c.Font = new System.Drawing.Font(c.Font.Name,
+                    if (Math.Min(scaleX, scaleY) > 0)
+                        c.Font = new System.Drawing.Font(c.Font.Name,
                     float.Parse((ctrlInfo[4] * Math.Min(scaleX, scaleY)).ToString()));
                 }
             }

@@ -137,15 +137,14 @@ namespace IntelligentSoftware
         {
             for (int i = 0; i < 10; i++)
             {
-                // Only links that report themselves open are closed, and each is logged as closed
-                // regardless of what Close returns. The threads are stopped even if no link was
-                // open.
+                // Only links that report themselves open are closed, and a failed close is logged
+                // with its reason. The threads are stopped even if no link was open.
                 if (allParams.serialPortObjects[i].IsOpen()) 
                 {
                     string strClose = allParams.serialPortObjects[i].Close();
                     allParams.bCutterOpened[i] = false;
-                    LogOperation.WriteAllLog(allParams.serialPortParams[i].ComName + "关闭成功!",
-                        Color.LawnGreen, true, true, i <= 4 ? 0 : 1);
+                    LogOperation.WriteAllLog(allParams.serialPortParams[i].ComName + (strClose == "Successful" ? "关闭成功!" : "关闭失败!原因:" + strClose),
+                        strClose == "Successful" ? Color.LawnGreen : Color.Red, true, true, i <= 4 ? 0 : 1);
                 }
                 else
                 {
@@ -204,8 +203,8 @@ namespace IntelligentSoftware
             {
                 string strClose = allParams.serialPortObjects[CommIndex].Close();
                 allParams.bCutterOpened[CommIndex] = false;
-                LogOperation.WriteAllLog(allParams.serialPortParams[CommIndex].ComName + "关闭成功!",
-                    Color.LawnGreen, true, true, CommIndex <= 4 ? 0 : 1);
+                LogOperation.WriteAllLog(allParams.serialPortParams[CommIndex].ComName + (strClose == "Successful" ? "关闭成功!" : "关闭失败!原因:" + strClose),
+                    strClose == "Successful" ? Color.LawnGreen : Color.Red, true, true, CommIndex <= 4 ? 0 : 1);
             }
             else
             {
@@ -235,6 +234,8 @@ namespace IntelligentSoftware
                 }
 
                 string strSend = allParams.serialPortObjects[index].Send(btCommand);
+                if (strSend != "Successful")
+                    LogOperation.WriteAllLog(EquipName + "发送数据失败!原因:" + strSend, Color.Red, true, true, index <= 4 ? 0 : 1);
 
             }
         }
@@ -528,14 +529,14 @@ namespace IntelligentSoftware
                     double dblProtectWarning = allParams.nPreSetThres_Warning[0];
                     // The warning threshold is scaled back into raw light units with the same
                     // 15154 factor used to decode type 04 frames. For example, 2.00 × 15154 =
-                    // 30308, which is 0x7664. Because "X2" is only a minimum width, these values
-                    // usually come out as four or more hex digits.
+                    // 30308, which is 0x7664. "X4" keeps each value at two bytes, so a small
+                    // threshold is padded with zeros rather than leaving an odd digit count.
                     int intProtectWarningConvert = (int)Math.Round(dblProtectWarning * 15154);
-                    string strProtectWarningConvert = intProtectWarningConvert.ToString("X2");
+                    string strProtectWarningConvert = intProtectWarningConvert.ToString("X4");
 
                     double dblReflectedWarning = allParams.nPreSetThres_Warning[3];
                     int intReflectedWarningConvert = (int)Math.Round(dblReflectedWarning * 15154);
-                    string strReflectedWarningConvert = intReflectedWarningConvert.ToString("X2");
+                    string strReflectedWarningConvert = intReflectedWarningConvert.ToString("X4");
 
                     strTransmitTest += strProtectWarningConvert + strReflectedWarningConvert;
                     break;

@@ -494,8 +494,13 @@ namespace IntelligentSoftware
             int Index2 = cbbThresholdSelect.SelectedIndex;
             // Only the currently selected slot is updated and saved. The other seven slots keep
             // the values loaded for this channel.
-            allParams.nPreSetThres_Stop[Index2] = double.Parse(txtThresholdStop.Text);
-            allParams.nPreSetThres_Warning[Index2] = double.Parse(txtThresholdWarning.Text);
+            if (!double.TryParse(txtThresholdStop.Text, out double dStop) || !double.TryParse(txtThresholdWarning.Text, out double dWarning))
+            {
+                MessageBox.Show("请输入数字阈值!\nPlease enter numeric thresholds!", "Warning");
+                return;
+            }
+            allParams.nPreSetThres_Stop[Index2] = dStop;
+            allParams.nPreSetThres_Warning[Index2] = dWarning;
             // The section and key names must match those used in LoadPreSetThresholdParam, or
             // saved values will not be read back.
             iniFile.SaveIniParam(eDataType.Double, 0, string.Format("{0}_PreSetThreshold", Index1), string.Format("{0}_Stop", Index2), allParams.nPreSetThres_Stop[Index2]);

@@ -494,7 +494,7 @@ namespace IntelligentSoftware
 
             if (dUsageMemory < 100)
                 tsMenuItemMemoryUsage.BackColor = Color.LawnGreen;
-            else if (dUsageMemory > 100 && dUsageMemory < 800)
+            else if (dUsageMemory >= 100 && dUsageMemory < 800)
                 tsMenuItemMemoryUsage.BackColor = Color.Yellow;
             else
                 tsMenuItemMemoryUsage.BackColor = Color.Red;

@@ -9,8 +9,8 @@ namespace NetStandardOperation
 {
     public class StandardOperation
     {
-        //DES密钥(8字节,加密与解密共用)
-        private static readonly byte[] key = { 0x4E, 0x57, 0x31, 0x6B, 0x25, 0x7A, 0x3C, 0x68 };
+        //AES密钥(16字节,加密与解密共用);每次加密随机生成IV,写在密文之前
+        private static readonly byte[] key = { 0x4E, 0x57, 0x31, 0x6B, 0x25, 0x7A, 0x3C, 0x68, 0x5D, 0x22, 0x7E, 0x41, 0x0F, 0x93, 0xB6, 0x2C };
 
         /// <summary>
         /// 获取当前程序占用的内存大小,软件发布后通过该功能追踪软件的使用状况,若占用内存过大则认为软件中存在内存泄漏
@@ -77,8 +77,9 @@ namespace NetStandardOperation
         {
             byte[] content = System.Text.Encoding.Default.GetBytes(strContent);
             MemoryStream ms = new MemoryStream();
-            DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();
-            ICryptoTransform encrypt = descsp.CreateEncryptor(key, key);
+            Aes aes = Aes.Create();
+            ms.Write(aes.IV, 0, aes.IV.Length);
+            ICryptoTransform encrypt = aes.CreateEncryptor(key, aes.IV);
             CryptoStream cs = new CryptoStream(ms, encrypt, CryptoStreamMode.Write);
             cs.Write(content, 0, content.Length);
             cs.FlushFinalBlock();
@@ -95,9 +96,9 @@ namespace NetStandardOperation
         public string DecryptString(string strContent)
         {
             byte[] content = Convert.FromBase64String(strContent);
-            MemoryStream ms = new MemoryStream(content);
-            DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();
-            ICryptoTransform encrypt = descsp.CreateDecryptor(key, key);
+            MemoryStream ms = new MemoryStream(content, 16, content.Length - 16);
+            Aes aes = Aes.Create();
+            ICryptoTransform encrypt = aes.CreateDecryptor(key, content.Take(16).ToArray());
             CryptoStream cs = new CryptoStream(ms, encrypt, CryptoStreamMode.Read);
             Byte[] bytes = new Byte[200];
             MemoryStream ms1 = new MemoryStream();
@@ -325,7 +326,7 @@ namespace NetStandardOperation
                 principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
             if (!hasAdministrativeRight)
             {
-                System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
+                System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(Application.ExecutablePath);
                 psi.UseShellExecute = true;
                 psi.Verb = "runas";
                 try

@@ -101,6 +101,14 @@ namespace IntelligentSoftware.Tests
                 Assert.Equal(new Rectangle(40, 60, 120, 40), button.Bounds);
                 Assert.Equal(fontSize * 2, button.Font.Size, 1);
 
+                form.ClientSize = new Size(800, 0);
+                autoSize.ControlsChaneInit(panel);
+                autoSize.ControlsChange(panel);
+                Assert.Equal(0, box.Height);
+                form.ClientSize = new Size(800, 600);
+                autoSize.ControlsChaneInit(panel);
+                autoSize.ControlsChange(panel);
+
                 button.Bounds = new Rectangle(0, 0, 10, 10);
                 box.Bounds = new Rectangle(0, 0, 10, 10);
                 autoSize.ManualChangeControls(box);
@@ -161,6 +169,7 @@ namespace IntelligentSoftware.Tests
             string secret = standard.EncryptString(text);
             Assert.NotEqual(text, secret);
             Assert.Equal(text, standard.DecryptString(secret));
+            Assert.NotEqual(secret, standard.EncryptString(text));
         }
 
         [Fact]

@@ -258,6 +258,9 @@ namespace IntelligentSoftware.Tests
                 h.Handle("btnSetThresholdSetting_Click");
                 Assert.Equal(80.0, Load(eDataType.Double, "0_PreSetThreshold", "2_Stop"));
                 Assert.Equal(65.5, Load(eDataType.Double, "0_PreSetThreshold", "2_Warning"));
+                stop.Text = "";
+                Assert.Equal("Warning", FormHarness.MessageBoxCaption(() => h.Handle("btnSetThresholdSetting_Click")));
+                Assert.Equal(80.0, Load(eDataType.Double, "0_PreSetThreshold", "2_Stop"));
 
                 h.Get<ComboBox>("cbbComName_Thres").SelectedIndex = 1;
                 Assert.Equal(0.0, double.Parse(stop.Text));

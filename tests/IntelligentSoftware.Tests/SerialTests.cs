@@ -193,8 +193,8 @@ namespace IntelligentSoftware.Tests
                 var events = (EventHandlerList)typeof(Component).GetProperty("Events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(serialPort);
                 Assert.NotNull(events[key]);
 
-                Assert.Equal("Successsful", port.Send("Hi"));
-                Assert.Equal("Successsful", port.Send(new byte[] { 0x55, 0x06, 0xFF }, 2));
+                Assert.Equal("Successful", port.Send("Hi"));
+                Assert.Equal("Successful", port.Send(new byte[] { 0x55, 0x06, 0xFF }, 2));
                 Assert.True(FormHarness.WaitFor(() => heads.Received(35) == "48 69 55 06"));
 
                 heads.Send(35, "55 01 AA");
@@ -209,6 +209,7 @@ namespace IntelligentSoftware.Tests
                 Assert.Equal(new[] { "Head,Opened,7", "Head,Closed,7" }, status);
             }
             param.ComNum = "COM36";
+            param.StopBits = eStopBits.None;
             var missing = new SerialPortObject(param);
             Assert.StartsWith("Exception:", missing.Open());
             Assert.Equal("Head,Exception,7", status.Last());
