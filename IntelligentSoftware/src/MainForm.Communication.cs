@@ -259,7 +259,7 @@ namespace IntelligentSoftware
 
             Task tkSetLight = Task.Run(() =>
             {
-                SetSpecificExLael(index, false);
+                SetSpecificExLabel(index, false);
             });
         }
 
@@ -485,7 +485,7 @@ namespace IntelligentSoftware
         /// </summary>
         private byte[] GenerateThresholdsCommand(string strReg, byte btEnd)
         {
-            string strTransmitTest = "55" + strReg;
+            string strCommand = "55" + strReg;
 
             switch (strReg)
             {
@@ -503,7 +503,7 @@ namespace IntelligentSoftware
                         int intWarningValueConvert = Convert.ToInt32(intWarningValue);
                         string strWarningValueConvert = intWarningValueConvert.ToString("X2");
 
-                        strTransmitTest += strStopValueConvert + strWarningValueConvert;
+                        strCommand += strStopValueConvert + strWarningValueConvert;
                     }
                     break;
                 case "12":
@@ -521,9 +521,9 @@ namespace IntelligentSoftware
                         if (i == 7)
                             strWarningValueConvert = "00";
 
-                        strTransmitTest += strStopValueConvert + strWarningValueConvert;
+                        strCommand += strStopValueConvert + strWarningValueConvert;
                     }
-                    strTransmitTest += "0000";
+                    strCommand += "0000";
                     break;
                 case "05":
                     double dblProtectWarning = allParams.nPreSetThres_Warning[0];
@@ -538,7 +538,7 @@ namespace IntelligentSoftware
                     int intReflectedWarningConvert = (int)Math.Round(dblReflectedWarning * 15154);
                     string strReflectedWarningConvert = intReflectedWarningConvert.ToString("X4");
 
-                    strTransmitTest += strProtectWarningConvert + strReflectedWarningConvert;
+                    strCommand += strProtectWarningConvert + strReflectedWarningConvert;
                     break;
                 default:
 
@@ -548,11 +548,11 @@ namespace IntelligentSoftware
 
             // The CRC is computed over the header and payload bytes before the end byte is
             // appended. Appending the end byte first would put it under the checksum.
-            byte[] btTransmitTest = standard.StringToByte(strTransmitTest);
-            byte[] btTransmitTest2 = standard.AddCrcCheck(btTransmitTest);
-            byte[] btRealTransmitTest = AddByteEnd(btTransmitTest2, btEnd);
+            byte[] btCommand = standard.StringToByte(strCommand);
+            byte[] btCommandWithCrc = standard.AddCrcCheck(btCommand);
+            byte[] btFinalCommand = AddByteEnd(btCommandWithCrc, btEnd);
 
-            return btRealTransmitTest;
+            return btFinalCommand;
         }
 
         private void RefreshData()

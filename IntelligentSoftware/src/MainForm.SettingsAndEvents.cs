@@ -538,7 +538,7 @@ namespace IntelligentSoftware
             {
                 if (ControlsInfoCount > 0)
                 {
-                    autoSize.ControlsChaneInit(Controls["panelBG"]);
+                    autoSize.ControlsChangeInit(Controls["panelBG"]);
                     autoSize.ControlsChange(Controls["panelBG"]);
                 }
             }
@@ -727,14 +727,14 @@ namespace IntelligentSoftware
             switch(cbbProtocolSelect.SelectedItem.ToString())
             {
                 case "1":
-                    byte[] midValue = GenerateThresholdsCommand("11",170);
-                    byte[] maxValue = GenerateThresholdsCommand("12",170);
-                    Sendbt(ComName, midValue);
-                    Sendbt(ComName, maxValue);
+                    byte[] btCommand11 = GenerateThresholdsCommand("11",170);
+                    byte[] btCommand12 = GenerateThresholdsCommand("12",170);
+                    Sendbt(ComName, btCommand11);
+                    Sendbt(ComName, btCommand12);
                     break;
                 case "2":
-                    byte[] midValue2 = GenerateThresholdsCommand("05",187); 
-                    Sendbt(ComName, midValue2);
+                    byte[] btCommand05 = GenerateThresholdsCommand("05",187); 
+                    Sendbt(ComName, btCommand05);
                     break;
             }
             // The protocol is stored as a list position. LoadBasicSettingParam reads that position
@@ -776,9 +776,9 @@ namespace IntelligentSoftware
             }
             string ComName = cbbComName_Thres.SelectedItem.ToString();
             // This is a fixed query frame sent to the selected channel as it stands.
-            string midValue = "5506FFFFbb";
-            byte[] hex = standard.StringToByte(midValue);
-            Sendbt(ComName, hex);
+            string strQueryCommand = "5506FFFFbb";
+            byte[] btQueryCommand = standard.StringToByte(strQueryCommand);
+            Sendbt(ComName, btQueryCommand);
         }
         #endregion
     }

@@ -611,7 +611,7 @@ namespace IntelligentSoftware
         /// Index is zero-based: 0 maps to lbException1 and 9 to lbException10. Any index outside 0
         /// to 9 is silently ignored.
         /// </summary>
-        private void SetSpecificExLael(int Index, bool Status)
+        private void SetSpecificExLabel(int Index, bool Status)
         {
             switch (Index)
             {
@@ -676,7 +676,7 @@ namespace IntelligentSoftware
                     // This path only ever shows the label. Nothing in this loop hides it again
                     // when data resumes, so the warning stays locked on until something else
                     // clears it.
-                    this.SetSpecificExLael(Index, true);
+                    this.SetSpecificExLabel(Index, true);
                     allParams.nNoDataCount[Index] = 0;
                 }
             }

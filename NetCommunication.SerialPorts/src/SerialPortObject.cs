@@ -17,7 +17,7 @@ namespace NetCommunication.SerialPorts
         string          strComInfo              = "";
         string          strEx                   = "";
         int             nRecvDelayMs            = 100;
-        Thread          tdRecevieData           = null;
+        Thread          tdReceiveData           = null;
          ManualResetEvent        manualConnectCom        = null;
         int             nStatusIndex            = 0;
 

@@ -24,7 +24,7 @@ namespace NetFormAutoSizeOperation
         public int GetAllInitInfo(Control ctrlContainer)
         {
             // The reference size is taken only when the container sits directly on mainForm.
-            // ControlsChaneInit divides by it, so this call must come first with such a container.
+            // ControlsChangeInit divides by it, so this call must come first with such a container.
             if (ctrlContainer.Parent == this.mainForm)
             {
                 this.formWidth = Convert.ToDouble(ctrlContainer.Width);
@@ -51,7 +51,7 @@ namespace NetFormAutoSizeOperation
 
             return ControlsInfo.Count;
         }
-        public void ControlsChaneInit(Control ctrlContainer)
+        public void ControlsChangeInit(Control ctrlContainer)
         {
             scaleX = Convert.ToDouble(ctrlContainer.Width) / formWidth;
             scaleY = Convert.ToDouble(ctrlContainer.Height) / formHeight;

@@ -59,12 +59,12 @@ namespace NetLogOperation
         public static void WriteAllLog(string strContent, Color col, bool isUILog = true, bool isBGLog = true, int mode = 0)
         {
             if (isUILog)
-                WriteUTLog(strContent, col, mode);
+                WriteUILog(strContent, col, mode);
             if (isBGLog)
                 WriteBGLog(strContent, mode);
         }
 
-        private static void WriteUTLog(string strContent, Color col, int mode = 0)
+        private static void WriteUILog(string strContent, Color col, int mode = 0)
         {
             // deal ui Log
             DateTime dtNow = DateTime.Now;
@@ -130,9 +130,9 @@ namespace NetLogOperation
             catch (Exception ex)
             {
                 // Only reaches box 1, because mode defaults to 0. If that box was never set, the
-                // error is dropped. This calls WriteUTLog rather than WriteAllLog, so a failing
+                // error is dropped. This calls WriteUILog rather than WriteAllLog, so a failing
                 // write can never loop back into another file write.
-                WriteUTLog("Exception of Writing local log:" + ex.Message + " ", Color.Red);
+                WriteUILog("Exception of Writing local log:" + ex.Message + " ", Color.Red);
             }
         }
 

@@ -98,8 +98,8 @@ namespace NetStandardOperation
             byte[] content = Convert.FromBase64String(strContent);
             MemoryStream ms = new MemoryStream(content, 16, content.Length - 16);
             Aes aes = Aes.Create();
-            ICryptoTransform encrypt = aes.CreateDecryptor(key, content.Take(16).ToArray());
-            CryptoStream cs = new CryptoStream(ms, encrypt, CryptoStreamMode.Read);
+            ICryptoTransform decrypt = aes.CreateDecryptor(key, content.Take(16).ToArray());
+            CryptoStream cs = new CryptoStream(ms, decrypt, CryptoStreamMode.Read);
             Byte[] bytes = new Byte[200];
             MemoryStream ms1 = new MemoryStream();
             int readlen = 0;
@@ -389,33 +389,33 @@ namespace NetStandardOperation
             {
                 str += "0";
             }
-            byte[] StarArray = new byte[str.Length / 2];
-            for (int i = 0; i < StarArray.Length; i++)
+            byte[] btArray = new byte[str.Length / 2];
+            for (int i = 0; i < btArray.Length; i++)
             {
-                StarArray[i] = Convert.ToByte(str.Substring(i * 2, 2), 16);
+                btArray[i] = Convert.ToByte(str.Substring(i * 2, 2), 16);
             }
-            return StarArray;
+            return btArray;
         }
 
         public byte[] AddCrcCheck(byte[] btCommand)
         {
             string stringCRC16 = CRC16ToStrHex(btCommand);
 
-            byte[] btArrayAt = StringToByte(stringCRC16??"");
+            byte[] btCrc = StringToByte(stringCRC16??"");
 
-            byte[] btArrayBt = new byte[btCommand.Count() + 2];
+            byte[] btFinal = new byte[btCommand.Count() + 2];
 
             for (int i = 0; i < btCommand.Count(); i++)
             {
-                btArrayBt[i] = btCommand[i];
+                btFinal[i] = btCommand[i];
             }
             int n = 0;
-            for (int i = btCommand.Count(); i < btArrayBt.Count(); i++)
+            for (int i = btCommand.Count(); i < btFinal.Count(); i++)
             {
-                btArrayBt[i] = btArrayAt[n];
+                btFinal[i] = btCrc[n];
                 n++;
             }
-            return btArrayBt;
+            return btFinal;
         }
     }
 }

@@ -95,18 +95,18 @@ namespace IntelligentSoftware.Tests
                 Assert.Equal(2, autoSize.GetAllInitInfo(panel));
 
                 form.ClientSize = new Size(800, 600);
-                autoSize.ControlsChaneInit(panel);
+                autoSize.ControlsChangeInit(panel);
                 autoSize.ControlsChange(panel);
                 Assert.Equal(new Rectangle(200, 100, 400, 200), box.Bounds);
                 Assert.Equal(new Rectangle(40, 60, 120, 40), button.Bounds);
                 Assert.Equal(fontSize * 2, button.Font.Size, 1);
 
                 form.ClientSize = new Size(800, 0);
-                autoSize.ControlsChaneInit(panel);
+                autoSize.ControlsChangeInit(panel);
                 autoSize.ControlsChange(panel);
                 Assert.Equal(0, box.Height);
                 form.ClientSize = new Size(800, 600);
-                autoSize.ControlsChaneInit(panel);
+                autoSize.ControlsChangeInit(panel);
                 autoSize.ControlsChange(panel);
 
                 button.Bounds = new Rectangle(0, 0, 10, 10);

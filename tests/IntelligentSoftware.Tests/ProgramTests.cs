@@ -288,7 +288,7 @@ namespace IntelligentSoftware.Tests
             using (var h = new FormHarness(TwoHeads))
             {
                 Label warning = h.Get<Label>("lbException1");
-                h.Call("SetSpecificExLael", 0, true);
+                h.Call("SetSpecificExLabel", 0, true);
                 h.Call("DecRecvbtEvent", "Equipment1", new byte[] { 0x55, 0x01, 0x04, 0xD2, 0, 0, 0, 0, 0, 0, 0, 0, 0xAA });
                 Assert.True(FormHarness.WaitFor(() => !warning.Visible && h.Params.dUpProtectMirror[0] == 12.34));
                 for (int check = 0; check < 10; check++)

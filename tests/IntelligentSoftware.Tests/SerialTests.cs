@@ -43,7 +43,7 @@ namespace IntelligentSoftware.Tests
                 Assert.True(h.Params.bRefreshing);
                 Assert.Contains(FormHarness.LogLines, l => l.EndsWith("Equipment1打开成功!"));
 
-                h.Call("SetSpecificExLael", 1, true);
+                h.Call("SetSpecificExLabel", 1, true);
                 h.Handle("tsMenuItemCloseAllChannels_Click");
                 Assert.Equal(Color.Red, h.Get<TextBox>("txtStatusCutter1").BackColor);
                 Assert.Equal(Color.Red, h.Get<TextBox>("txtStatusCutter2").BackColor);
