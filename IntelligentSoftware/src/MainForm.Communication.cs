@@ -217,7 +217,7 @@ namespace IntelligentSoftware
         {
             // The name must be a key in DicEquipIndex, or the lookup throws. Log messages for
             // heads 0 to 4 go to log pane 0, and those for heads 5 to 9 go to pane 1.
-            int index = (int)DicEquipIndex[EquipName];
+            int index = DicEquipIndex[EquipName];
 
             if (allParams.serialPortObjects[index] == null)
             {
@@ -242,22 +242,20 @@ namespace IntelligentSoftware
 
         void DecRecvbtEvent(string RecvName, byte[] btRecv)
         {
-            // EquipName is computed but never used afterwards. The dictionary is keyed by the full
-            // received name.
-            string EquipName = RecvName.Replace(allParams.strEquipmentName, "");
-            int index = (int)DicEquipIndex[RecvName];
+            // The dictionary is keyed by the full received name.
+            int index = DicEquipIndex[RecvName];
 
             string strHexString = standard.ByteToHexString(btRecv);
 
             // Decoding and hiding the no-data label run as independent tasks. bIsReceived is
             // cleared only by RefreshExLabel, which counts it once.
-            Task taskRecv = Task.Run(() =>
+            Task.Run(() =>
             {
                 allParams.bIsReceived[index] = true;
                 AnalyzeData(strHexString, index, RecvName);
             });
 
-            Task tkSetLight = Task.Run(() =>
+            Task.Run(() =>
             {
                 SetSpecificExLabel(index, false);
             });
@@ -329,16 +327,15 @@ namespace IntelligentSoftware
             {
                 List<Task> tasks = new List<Task>();
 
-                string hexString = strReceived;
                 // Frames are separated by the text " AA ", so each piece starts with the byte
                 // after the marker: field 1 is the frame type and fields 2 onward are the data
                 // bytes. A leading frame whose marker sits at the very start of the string keeps
                 // "AA" as its first field, which still leaves the type at index 1.
-                string[] arrString = hexString.Split(new string[] { " AA " }, StringSplitOptions.RemoveEmptyEntries);
+                string[] arrString = strReceived.Split(new string[] { " AA " }, StringSplitOptions.RemoveEmptyEntries);
 
 
                 if (bIsSaveHexValue)
-                    tasks.Add(CreateLogSavingTask(hexString, Index, RecvName));
+                    tasks.Add(CreateLogSavingTask(strReceived, Index, RecvName));
 
                 for (int i = 0; i < arrString.Count(); i++)
                 {
@@ -410,16 +407,15 @@ namespace IntelligentSoftware
                             strPassGas_2B.Substring(2, 2);
                         string strCuttingGas = strCuttingGas_2B.Substring(0, 2) + "." +
                             strCuttingGas_2B.Substring(2, 2);
-                        string strRisingTemp = strRisingTemperature;
 
                         allParams.dPassGas[Index] = double.Parse(strPassGas);
                         allParams.dCuttingGas[Index] = double.Parse(strCuttingGas);
-                        allParams.dRisingTemperature[Index] = double.Parse(strRisingTemp);
+                        allParams.dRisingTemperature[Index] = double.Parse(strRisingTemperature);
 
                         if (bIsSavingTestData)
                             tasks.Add(CreateLogSavingTask(
                                 string.Format("窜气:{0};切割气:{1};攀升温度:{2}", 
-                                strPassGas, strCuttingGas, strRisingTemp), Index, RecvName));
+                                strPassGas, strCuttingGas, strRisingTemperature), Index, RecvName));
 
                     }
                     else if (strLineArray[1] == "03")
@@ -462,7 +458,7 @@ namespace IntelligentSoftware
                 // The log tasks collected above are handed off to run in the background. Decoding
                 // does not wait for the writes, and a fault inside them is not caught by this try
                 // block.
-                Task t0 = Task.Run(() =>
+                Task.Run(() =>
                 {
                     RunLogSavingTask(tasks);
                 });
@@ -496,12 +492,10 @@ namespace IntelligentSoftware
                         // 4. "X2" gives two hex digits only for values from 0 to 255; a larger
                         // value produces more digits and shifts every field after it.
                         int intStopValue = (int)Math.Round(allParams.nPreSetThres_Stop[i]);   //让float型数据四舍五入
-                        int intStopValueConvert = Convert.ToInt32(intStopValue);
-                        string strStopValueConvert = intStopValueConvert.ToString("X2");
+                        string strStopValueConvert = intStopValue.ToString("X2");
 
                         int intWarningValue = (int)Math.Round(allParams.nPreSetThres_Warning[i]);   //让float型数据四舍五入
-                        int intWarningValueConvert = Convert.ToInt32(intWarningValue);
-                        string strWarningValueConvert = intWarningValueConvert.ToString("X2");
+                        string strWarningValueConvert = intWarningValue.ToString("X2");
 
                         strCommand += strStopValueConvert + strWarningValueConvert;
                     }
@@ -512,12 +506,10 @@ namespace IntelligentSoftware
                     for (int i = 5; i < 8; i++)
                     {
                         int intStopValue = (int)Math.Round(allParams.nPreSetThres_Stop[i]);   //让float型数据四舍五入
-                        int intStopValueConvert = Convert.ToInt32(intStopValue);
-                        string strStopValueConvert = intStopValueConvert.ToString("X2");
+                        string strStopValueConvert = intStopValue.ToString("X2");
 
                         int intWarningValue = (int)Math.Round(allParams.nPreSetThres_Warning[i]);   //让float型数据四舍五入
-                        int intWarningValueConvert = Convert.ToInt32(intWarningValue);
-                        string strWarningValueConvert = intWarningValueConvert.ToString("X2");
+                        string strWarningValueConvert = intWarningValue.ToString("X2");
                         if (i == 7)
                             strWarningValueConvert = "00";
 

@@ -320,14 +320,13 @@ namespace IntelligentSoftware
         /// </summary>
         private void LoadOneCutterCommParam(int CutterNum)
         {
-            int index = CutterNum;
             // The stored values are list positions, so a change in the order or length of a combo
             // box list changes what a saved setting means.
-            cbbComNum.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", index + 1), "Num", 0);
-            cbbBaudRate.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", index + 1), "BaudRate", 0);
-            cbbDataBits.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", index + 1), "DataBits", 0);
-            cbbStopBits.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", index + 1), "StopBits", 0);
-            cbbParity.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", index + 1), "Parity", 0);
+            cbbComNum.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", CutterNum + 1), "Num", 0);
+            cbbBaudRate.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", CutterNum + 1), "BaudRate", 0);
+            cbbDataBits.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", CutterNum + 1), "DataBits", 0);
+            cbbStopBits.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", CutterNum + 1), "StopBits", 0);
+            cbbParity.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", CutterNum + 1), "Parity", 0);
         }
 
         /// <summary>

@@ -18,11 +18,7 @@ namespace NetStandardOperation
         /// <returns></returns>
         public double GetSoftMemoryUsage()
         {
-            double Us = 0;
-
-            Us = System.Diagnostics.Process.GetCurrentProcess().WorkingSet64 / 1024d / 1024d;
-
-            return Us;
+            return System.Diagnostics.Process.GetCurrentProcess().WorkingSet64 / 1024d / 1024d;
         }
 
         /// <summary>
@@ -299,7 +295,6 @@ namespace NetStandardOperation
         /// <returns></returns>
         public string ByteToHexString(byte[] receivedData, int btLength = 0)
         {
-            string HexStr;
             int strLen = receivedData.Length;
             if (btLength != 0) strLen = btLength;
             System.Text.StringBuilder response = new System.Text.StringBuilder(strLen * 3);
@@ -307,9 +302,7 @@ namespace NetStandardOperation
             {
                 response.Append(Convert.ToString(b, 16).PadLeft(2, '0') + " ");
             }
-            HexStr = response.ToString().ToUpper();
-
-            return HexStr;
+            return response.ToString().ToUpper();
         }
 
         /// <summary>
@@ -351,7 +344,7 @@ namespace NetStandardOperation
 
             for (int i = 0; i < pDataBytes.Length; i++)
             {
-                uCrcValue = (UInt16)(uCrcValue ^ (UInt16)(pDataBytes[i]));
+                uCrcValue = (UInt16)(uCrcValue ^ pDataBytes[i]);
 
                 for (int j = 0; j < 8; j++)//由最低位开始判断一个字节每一位是“1”还是“0”
                 {
@@ -375,8 +368,7 @@ namespace NetStandardOperation
         private string CRC16ToStrHex(Byte[] Command)
         {
             UInt16 resCRC16 = CRC16(Command);
-            Int32 CRC16DECODE = Convert.ToInt32(resCRC16);
-            String cReStr = CRC16DECODE.ToString("X4");
+            String cReStr = resCRC16.ToString("X4");
             return cReStr;
 
 
@@ -401,7 +393,7 @@ namespace NetStandardOperation
         {
             string stringCRC16 = CRC16ToStrHex(btCommand);
 
-            byte[] btCrc = StringToByte(stringCRC16??"");
+            byte[] btCrc = StringToByte(stringCRC16);
 
             byte[] btFinal = new byte[btCommand.Count() + 2];
 
