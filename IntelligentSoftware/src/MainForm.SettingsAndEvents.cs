@@ -338,7 +338,9 @@ namespace IntelligentSoftware
             // loop ends they show the last channel's values.
             for (int i = 0; i < 10; i++)
             {
-                cbbComName.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", i + 1), "Name", 0);
+                // A channel with no saved section takes its own name, as a save would store it,
+                // where the name list has one.
+                cbbComName.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", i + 1), "Name", i < cbbComName.Items.Count ? i : 0);
                 cbbComNum.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", i + 1), "Num", 0);
                 cbbBaudRate.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", i + 1), "BaudRate", 0);
                 cbbDataBits.SelectedIndex = (int)iniFile.LoadIniParam(eDataType.Int, 0, string.Format("Cutter{0}ComComm", i + 1), "DataBits", 0);
@@ -527,6 +529,16 @@ namespace IntelligentSoftware
         {
             // The timer is stopped so that its tick no longer runs once the form has closed.
             timer1.Enabled = false;
+            // Channels opened with their refresh threads are closed and the threads told to stop.
+            // The display thread's pending label updates are let through until it ends, before
+            // the window goes.
+            if (allParams.bRefreshing)
+            {
+                var refresh = tdDataRefresh;
+                CloseAllComms();
+                while (refresh.IsAlive)
+                    Application.DoEvents();
+            }
         }
 
         private void MainForm_SizeChanged(object sender, EventArgs e)

@@ -50,6 +50,12 @@ namespace IntelligentSoftware.Tests
                 Assert.False(h.Get<Label>("lbException2").Visible);
                 Assert.Contains("Equipment1关闭成功!", Log(h, 1));
                 Assert.False(h.Params.bRefreshing);
+
+                h.Handle("tsMenuItemOpenAllChannels_Click");
+                var noDataThread = h.Get<System.Threading.Thread>("tdLabelThread");
+                h.Form.Close();
+                Assert.False(h.Params.serialPortObjects[0].IsOpen());
+                Assert.True(noDataThread.Join(3000));
             }
         }
 
