@@ -27,8 +27,8 @@ namespace NetFormAutoSizeOperation
             // ControlsChangeInit divides by it, so this call must come first with such a container.
             if (ctrlContainer.Parent == this.mainForm)
             {
-                this.formWidth = Convert.ToDouble(ctrlContainer.Width);
-                this.formHeight = Convert.ToDouble(ctrlContainer.Height);//保存窗体的宽度与高度
+                this.formWidth = ctrlContainer.Width;
+                this.formHeight = ctrlContainer.Height;//保存窗体的宽度与高度
             }
 
             foreach (Control c in ctrlContainer.Controls)
@@ -53,8 +53,8 @@ namespace NetFormAutoSizeOperation
         }
         public void ControlsChangeInit(Control ctrlContainer)
         {
-            scaleX = Convert.ToDouble(ctrlContainer.Width) / formWidth;
-            scaleY = Convert.ToDouble(ctrlContainer.Height) / formHeight;
+            scaleX = ctrlContainer.Width / formWidth;
+            scaleY = ctrlContainer.Height / formHeight;
         }
         public void ControlsChange(Control ctrlContainer)
         {
@@ -98,7 +98,7 @@ namespace NetFormAutoSizeOperation
                     // A container shrunk to nothing gives no font size above zero; the font is kept.
                     if (Math.Min(scaleX, scaleY) > 0)
                         c.Font = new System.Drawing.Font(c.Font.Name,
-                    float.Parse((ctrlInfo[4] * Math.Min(scaleX, scaleY)).ToString()));
+                    (float)(ctrlInfo[4] * Math.Min(scaleX, scaleY)));
                 }
             }
         }
@@ -106,7 +106,7 @@ namespace NetFormAutoSizeOperation
         /// This applies the current scaleX and scaleY to one group box without recomputing them.
         /// </summary>
         public void ManualChangeControls(GroupBox GB)//主要用于TabControl，但是需要在前端通过for循环，定义一下要调整的范围，否则会出现反向读取的现象：
-        {                                            //这里的函数是ControlsChange，而不是ControlsChaneInit；受限于if逻辑结构，ControlsChaneInit不适合在特定区域更新信息
+        {                                            //这里的函数是ControlsChange，而不是ControlsChangeInit；受限于if逻辑结构，ControlsChangeInit不适合在特定区域更新信息
             double[] ctrlInfo = new double[5];
             string[] strAryInfo;//从控件容量ControlsInfo提取的控件坐标等信息
 
@@ -135,7 +135,7 @@ namespace NetFormAutoSizeOperation
                     c.Height = Convert.ToInt32(height);
                     if (Math.Min(scaleX, scaleY) > 0)
                         c.Font = new System.Drawing.Font(c.Font.Name,
-                    float.Parse((ctrlInfo[4] * Math.Min(scaleX, scaleY)).ToString()));
+                    (float)(ctrlInfo[4] * Math.Min(scaleX, scaleY)));
                 }
             }
         }
