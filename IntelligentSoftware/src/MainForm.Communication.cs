@@ -491,10 +491,10 @@ namespace IntelligentSoftware
                         // Math.Round here uses banker's rounding, so 2.5 becomes 2 and 3.5 becomes
                         // 4. "X2" gives two hex digits only for values from 0 to 255; a larger
                         // value produces more digits and shifts every field after it.
-                        int intStopValue = (int)Math.Round(allParams.nPreSetThres_Stop[i]);   //让float型数据四舍五入
+                        int intStopValue = (int)Math.Round(allParams.dPreSetThres_Stop[i]);   //让float型数据四舍五入
                         string strStopValueConvert = intStopValue.ToString("X2");
 
-                        int intWarningValue = (int)Math.Round(allParams.nPreSetThres_Warning[i]);   //让float型数据四舍五入
+                        int intWarningValue = (int)Math.Round(allParams.dPreSetThres_Warning[i]);   //让float型数据四舍五入
                         string strWarningValueConvert = intWarningValue.ToString("X2");
 
                         strCommand += strStopValueConvert + strWarningValueConvert;
@@ -505,10 +505,10 @@ namespace IntelligentSoftware
                     // "00", and four zero digits pad the frame to a fixed length.
                     for (int i = 5; i < 8; i++)
                     {
-                        int intStopValue = (int)Math.Round(allParams.nPreSetThres_Stop[i]);   //让float型数据四舍五入
+                        int intStopValue = (int)Math.Round(allParams.dPreSetThres_Stop[i]);   //让float型数据四舍五入
                         string strStopValueConvert = intStopValue.ToString("X2");
 
-                        int intWarningValue = (int)Math.Round(allParams.nPreSetThres_Warning[i]);   //让float型数据四舍五入
+                        int intWarningValue = (int)Math.Round(allParams.dPreSetThres_Warning[i]);   //让float型数据四舍五入
                         string strWarningValueConvert = intWarningValue.ToString("X2");
                         if (i == 7)
                             strWarningValueConvert = "00";
@@ -518,7 +518,7 @@ namespace IntelligentSoftware
                     strCommand += "0000";
                     break;
                 case "05":
-                    double dblProtectWarning = allParams.nPreSetThres_Warning[0];
+                    double dblProtectWarning = allParams.dPreSetThres_Warning[0];
                     // The warning threshold is scaled back into raw light units with the same
                     // 15154 factor used to decode type 04 frames. For example, 2.00 × 15154 =
                     // 30308, which is 0x7664. "X4" keeps each value at two bytes, so a small
@@ -526,7 +526,7 @@ namespace IntelligentSoftware
                     int intProtectWarningConvert = (int)Math.Round(dblProtectWarning * 15154);
                     string strProtectWarningConvert = intProtectWarningConvert.ToString("X4");
 
-                    double dblReflectedWarning = allParams.nPreSetThres_Warning[3];
+                    double dblReflectedWarning = allParams.dPreSetThres_Warning[3];
                     int intReflectedWarningConvert = (int)Math.Round(dblReflectedWarning * 15154);
                     string strReflectedWarningConvert = intReflectedWarningConvert.ToString("X4");
 

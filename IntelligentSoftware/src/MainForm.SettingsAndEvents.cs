@@ -461,8 +461,8 @@ namespace IntelligentSoftware
         /// <summary>
         /// 加载电流阈值配置
         /// </summary>
-        /// <param name="Index1"></param>
-        private void LoadPreSetThresholdParam(int Index1)
+        /// <param name="ChannelIndex"></param>
+        private void LoadPreSetThresholdParam(int ChannelIndex)
         {
             //加载配置
             for (int i = 0; i < 8; i++)
@@ -470,18 +470,18 @@ namespace IntelligentSoftware
                 // These sections are keyed by the zero-based channel index, unlike the one-based
                 // Cutter sections. Each section holds threshold slots 0 to 7, and a missing key
                 // reads as 0.
-                allParams.nPreSetThres_Stop[i] = (double)(iniFile.LoadIniParam(eDataType.Double, 0,
-                       string.Format("{0}_PreSetThreshold", Index1), string.Format("{0}_Stop", i), 0));
-                allParams.nPreSetThres_Warning[i] = (double)(iniFile.LoadIniParam(eDataType.Double, 0,
-                       string.Format("{0}_PreSetThreshold", Index1), string.Format("{0}_Warning", i), 0));
+                allParams.dPreSetThres_Stop[i] = (double)(iniFile.LoadIniParam(eDataType.Double, 0,
+                       string.Format("{0}_PreSetThreshold", ChannelIndex), string.Format("{0}_Stop", i), 0));
+                allParams.dPreSetThres_Warning[i] = (double)(iniFile.LoadIniParam(eDataType.Double, 0,
+                       string.Format("{0}_PreSetThreshold", ChannelIndex), string.Format("{0}_Warning", i), 0));
             }
-            // With no selection, the first threshold slot is picked so Index2 is always a valid
-            // array index.
+            // With no selection, the first threshold slot is picked so ThresholdIndex is always a
+            // valid array index.
             if (cbbThresholdSelect.SelectedItem == null)
                 cbbThresholdSelect.SelectedIndex = 0;
-            int Index2 = cbbThresholdSelect.SelectedIndex;
-            txtThresholdStop.Text = allParams.nPreSetThres_Stop[Index2].ToString();
-            txtThresholdWarning.Text = allParams.nPreSetThres_Warning[Index2].ToString();
+            int ThresholdIndex = cbbThresholdSelect.SelectedIndex;
+            txtThresholdStop.Text = allParams.dPreSetThres_Stop[ThresholdIndex].ToString();
+            txtThresholdWarning.Text = allParams.dPreSetThres_Warning[ThresholdIndex].ToString();
         }
 
         /// <summary>
@@ -491,8 +491,8 @@ namespace IntelligentSoftware
         {
             if (cbbComName_Thres.SelectedItem == null)
                 return;
-            int Index1 = cbbComName_Thres.SelectedIndex;
-            int Index2 = cbbThresholdSelect.SelectedIndex;
+            int ChannelIndex = cbbComName_Thres.SelectedIndex;
+            int ThresholdIndex = cbbThresholdSelect.SelectedIndex;
             // Only the currently selected slot is updated and saved. The other seven slots keep
             // the values loaded for this channel.
             if (!double.TryParse(txtThresholdStop.Text, out double dStop) || !double.TryParse(txtThresholdWarning.Text, out double dWarning))
@@ -500,12 +500,12 @@ namespace IntelligentSoftware
                 MessageBox.Show("请输入数字阈值!\nPlease enter numeric thresholds!", "Warning");
                 return;
             }
-            allParams.nPreSetThres_Stop[Index2] = dStop;
-            allParams.nPreSetThres_Warning[Index2] = dWarning;
+            allParams.dPreSetThres_Stop[ThresholdIndex] = dStop;
+            allParams.dPreSetThres_Warning[ThresholdIndex] = dWarning;
             // The section and key names must match those used in LoadPreSetThresholdParam, or
             // saved values will not be read back.
-            iniFile.SaveIniParam(eDataType.Double, 0, string.Format("{0}_PreSetThreshold", Index1), string.Format("{0}_Stop", Index2), allParams.nPreSetThres_Stop[Index2]);
-            iniFile.SaveIniParam(eDataType.Double, 0, string.Format("{0}_PreSetThreshold", Index1), string.Format("{0}_Warning", Index2), allParams.nPreSetThres_Warning[Index2]);
+            iniFile.SaveIniParam(eDataType.Double, 0, string.Format("{0}_PreSetThreshold", ChannelIndex), string.Format("{0}_Stop", ThresholdIndex), allParams.dPreSetThres_Stop[ThresholdIndex]);
+            iniFile.SaveIniParam(eDataType.Double, 0, string.Format("{0}_PreSetThreshold", ChannelIndex), string.Format("{0}_Warning", ThresholdIndex), allParams.dPreSetThres_Warning[ThresholdIndex]);
         }
         #endregion
 
@@ -706,8 +706,8 @@ namespace IntelligentSoftware
         private void cbbThresholdSelect_SelectedIndexChanged(object sender, EventArgs e)
         {
             int index = cbbThresholdSelect.SelectedIndex;
-            txtThresholdStop.Text = allParams.nPreSetThres_Stop[index].ToString();
-            txtThresholdWarning.Text = allParams.nPreSetThres_Warning[index].ToString();
+            txtThresholdStop.Text = allParams.dPreSetThres_Stop[index].ToString();
+            txtThresholdWarning.Text = allParams.dPreSetThres_Warning[index].ToString();
         }
 
         private void btnSetThresholdSetting_Click(object sender, EventArgs e)

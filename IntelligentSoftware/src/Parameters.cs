@@ -16,10 +16,10 @@ namespace IntelligentSoftware
         public String strEquipmentName = "";
 
         //与报警温度对比的报警值
-        public Double[] nPreSetThres_Stop = new double[8];
+        public Double[] dPreSetThres_Stop = new double[8];
 
         //预警温度
-        public Double[] nPreSetThres_Warning = new double[8];
+        public Double[] dPreSetThres_Warning = new double[8];
         //是否为使能的刀
         public Boolean[] bCuttersEnabled = new Boolean[10];
 
